@@ -21,7 +21,7 @@ namespace TransferLibrary
 
 			PoliceServiceClient servis = new PoliceServiceClient ("BasicHttpBinding_IPoliceService", this.epPolice);
 			servis.HavuzEkleSPCompleted += HavuzEkleTamamlandi;
-			servis.HavuzEkleSPAsync (this.perKullanici, this.perSifre, this.jqk);
+			servis.HavuzEkleSPAsync (this.perKullanici, this.perSifre, this.transferListesi);
 		}
 		void HavuzEkleTamamlandi (object sender, HavuzEkleSPCompletedEventArgs e)
 		{
@@ -157,6 +157,37 @@ namespace TransferLibrary
 			var basliklar = cevap.Headers;
 			var okuyucu = new StreamReader(cevap.GetResponseStream(), Encoding.UTF8);
 			return okuyucu.ReadToEnd();
+		}
+		/// <summary>
+		/// Reads the first sheet: a header row, then the policy number in the first column and the
+		/// endorsement number in the second. Each policy's detail is fetched and handed to
+		/// PoliceIsle; a policy whose detail can't be had counts in IsHatali.
+		/// </summary>
+		void excelOku(string dosya)
+		{
+			using (var akis = File.Open(dosya, FileMode.Open, FileAccess.Read))
+			using (var okuyucu = ExcelReaderFactory.CreateReader(akis))
+			{
+				okuyucu.Read();
+				while (okuyucu.Read())
+				{
+					if (okuyucu.GetValue(0) != null)
+					{
+						this.policeListesi.Add(new Police() { PolceNo = Convert.ToString(okuyucu.GetValue(0)), ZeyilNo = Convert.ToString(okuyucu.GetValue(1)) });
+						this.IsOkunan++;
+					}
+				}
+			}
+			foreach (var police in this.policeListesi)
+			{
+				try {
+					PoliceIsle(policeTekListeAl(police.PolceNo, "0", "0", police.ZeyilNo));
+				}
+				catch {
+					this.IsHatali++;
+					this.barDurum.Durum++;
+				}
+			}
 		}
 		void PoliceIsle(string xml)
 		{
@@ -347,7 +378,7 @@ namespace TransferLibrary
 				this.barDurum.Durum++;
 				police.isPolice = false;
 				police.DisAcente = this.isDisAcente;
-				this.jqk.Add(police);
+				this.transferListesi.Add(police);
 				this.IsTransfer++;
 				this.barDurum.Durum++;
 			}
@@ -877,6 +908,230 @@ namespace TransferLibrary
 				set
 				{
 					this.nET_PRIM_TLField = value;
+				}
+			}
+		}
+
+		public partial class PoliceDetayResponsePoliceDetayResultGENEL_BILGILER
+		{
+			/// <remarks/>
+			public decimal KOMISYON
+			{
+				get
+				{
+					return this.kOMISYONField;
+				}
+				set
+				{
+					this.kOMISYONField = value;
+				}
+			}
+
+			/// <remarks/>
+			public decimal KOMISYON_TL
+			{
+				get
+				{
+					return this.kOMISYON_TLField;
+				}
+				set
+				{
+					this.kOMISYON_TLField = value;
+				}
+			}
+		}
+
+		/// <remarks/>
+		[Serializable()]
+		[XmlType(AnonymousType = true, Namespace = "http://tempuri.org/")]
+		public class PoliceDetayResponsePoliceDetayResultPoliceDetayTaraf
+		{
+			private string tARAF_TIPIField;
+
+			private string mUSTERI_ADField;
+
+			private string aDRESField;
+
+			private ulong tCK_NOField;
+
+			private string oZEL_TUZELField;
+
+			/// <remarks/>
+			public string TARAF_TIPI
+			{
+				get
+				{
+					return this.tARAF_TIPIField;
+				}
+				set
+				{
+					this.tARAF_TIPIField = value;
+				}
+			}
+
+			/// <remarks/>
+			public string MUSTERI_AD
+			{
+				get
+				{
+					return this.mUSTERI_ADField;
+				}
+				set
+				{
+					this.mUSTERI_ADField = value;
+				}
+			}
+
+			/// <remarks/>
+			public string ADRES
+			{
+				get
+				{
+					return this.aDRESField;
+				}
+				set
+				{
+					this.aDRESField = value;
+				}
+			}
+
+			/// <remarks/>
+			public ulong TCK_NO
+			{
+				get
+				{
+					return this.tCK_NOField;
+				}
+				set
+				{
+					this.tCK_NOField = value;
+				}
+			}
+
+			/// <remarks/>
+			public string OZEL_TUZEL
+			{
+				get
+				{
+					return this.oZEL_TUZELField;
+				}
+				set
+				{
+					this.oZEL_TUZELField = value;
+				}
+			}
+		}
+
+		/// <remarks/>
+		[Serializable()]
+		[XmlType(AnonymousType = true, Namespace = "http://tempuri.org/")]
+		public class PoliceDetayResponsePoliceDetayResultPoliceDetaySoru
+		{
+			private string sORU_ADField;
+
+			private string dEGER_KODField;
+
+			/// <remarks/>
+			public string SORU_AD
+			{
+				get
+				{
+					return this.sORU_ADField;
+				}
+				set
+				{
+					this.sORU_ADField = value;
+				}
+			}
+
+			/// <remarks/>
+			public string DEGER_KOD
+			{
+				get
+				{
+					return this.dEGER_KODField;
+				}
+				set
+				{
+					this.dEGER_KODField = value;
+				}
+			}
+		}
+
+		/// <remarks/>
+		[Serializable()]
+		[XmlType(AnonymousType = true, Namespace = "http://tempuri.org/")]
+		public class PoliceDetayResponsePoliceDetayResultPoliceDetayTeminat
+		{		}
+
+		/// <remarks/>
+		[Serializable()]
+		[XmlType(AnonymousType = true, Namespace = "http://tempuri.org/")]
+		public class PoliceDetayResponsePoliceDetayResultTAKSIT_BILGILERI
+		{
+			private PoliceDetayResponsePoliceDetayResultTAKSIT_BILGILERIPoliceDetayOdemePlan policeDetayOdemePlanField;
+
+			/// <remarks/>
+			public PoliceDetayResponsePoliceDetayResultTAKSIT_BILGILERIPoliceDetayOdemePlan PoliceDetayOdemePlan
+			{
+				get
+				{
+					return this.policeDetayOdemePlanField;
+				}
+				set
+				{
+					this.policeDetayOdemePlanField = value;
+				}
+			}
+		}
+
+		/// <remarks/>
+		[Serializable()]
+		[XmlType(AnonymousType = true, Namespace = "http://tempuri.org/")]
+		public class PoliceDetayResponsePoliceDetayResultTAKSIT_BILGILERIPoliceDetayOdemePlan
+		{
+			private System.DateTime tAKSIT_TARIHField;
+
+			private decimal tUTARField;
+
+			private decimal tUTAR_TLField;
+
+			/// <remarks/>
+			public System.DateTime TAKSIT_TARIH
+			{
+				get
+				{
+					return this.tAKSIT_TARIHField;
+				}
+				set
+				{
+					this.tAKSIT_TARIHField = value;
+				}
+			}
+
+			/// <remarks/>
+			public decimal TUTAR
+			{
+				get
+				{
+					return this.tUTARField;
+				}
+				set
+				{
+					this.tUTARField = value;
+				}
+			}
+
+			/// <remarks/>
+			public decimal TUTAR_TL
+			{
+				get
+				{
+					return this.tUTAR_TLField;
+				}
+				set
+				{
+					this.tUTAR_TLField = value;
 				}
 			}
 		}

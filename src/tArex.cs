@@ -49,7 +49,7 @@ namespace TransferLibrary
         /// Excel is started whenever an instance is created, even when no spreadsheet path is set.
         /// </summary>
         private Microsoft.Office.Interop.Excel.Application excelUygulama =
-            (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid(bl.bdi(-1666908834))));
+            new Microsoft.Office.Interop.Excel.Application();
 
         private List<Police> policeListesi = new List<Police>();
         public string dosyaYolu = string.Empty;
@@ -96,12 +96,12 @@ namespace TransferLibrary
                 barDurum.Durum++;
                 foreach (var kayit in kayitlar)
                 {
-                    policeKayit(policeTekListeAl(kayit.PoliceNo, kayit.ZeyilNo, kayit.YenilemeNo, kayit.TaliNo));
+                    PoliceIsle(policeTekListeAl(kayit.PoliceNo, kayit.ZeyilNo, kayit.YenilemeNo, kayit.TaliNo));
                 }
             }
 
             // The collected list is saved only when it holds at least one policy.
-            if (transferListesi.Count() > 0) policeKayit();
+            if (transferListesi.Count() > 0) HavuzaGonder();
             return transferListesi;
         }
     }

@@ -1,4 +1,3 @@
-using ActiveUp.Net.Mail;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
@@ -8,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using TBLibrary;
-using tbar = TLibrary.BarDurum;
 
 namespace TransferLibrary
 {
@@ -54,7 +52,7 @@ namespace TransferLibrary
         public bool isKosullu = false;
         private ServicePolice.PoliceSurrogate aktifPolice = new ServicePolice.PoliceSurrogate();
         Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application() { };
-        List<Police> okunanlar = new List<Police>();
+        List<tArex.Police> okunanlar = new List<tArex.Police>();
         public string dosyaYolu = string.Empty;
         public List<TBLibrary.CookieBilgisi> kukiler = new List<TBLibrary.CookieBilgisi>();
         string jsonDosyasi = string.Empty;

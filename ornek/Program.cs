@@ -20,7 +20,7 @@ namespace Ornek
         {
             if (args.Length != 2)
             {
-                Console.WriteLine("Kullanım: Ornek.exe gnc <dosya.xlsx|dosya.xls> | hepiyi <dosya.json>");
+                Console.WriteLine("Kullanım: Ornek.exe gnc <dosya.xlsx|dosya.xls> | hepiyi <dosya.json> | arex <dosya.xlsx>");
                 return 1;
             }
             // tr-TR as on the agency's Windows machines, whose short date is dd.MM.yyyy; Mono's
@@ -44,6 +44,12 @@ namespace Ornek
                     List<PoliceSurrogate> hepiyiListesi = hepiyi.TransferAl();
                     Bekle(() => hepiyi.IsKaydedilen, hepiyi.IsTransfer);
                     Yaz(hepiyi.IsOkunan, hepiyi.IsTransfer, hepiyi.IsKayitli, hepiyi.IsHatali, hepiyi.IsKaydedilen, hepiyiListesi);
+                    return 0;
+                case "arex":
+                    tArex arex = new tArex() { epPolice = havuz, perKullanici = "acente", perSifre = "sifre", SirketAdi = "AEGON", acentekodu = "1001", isProxy = true, proxy = ConfigurationManager.AppSettings["AegonProxy"], dosyaYolu = args[1] };
+                    List<PoliceSurrogate> arexListesi = arex.transferAl();
+                    Bekle(() => arex.IsKaydedilen, arex.IsTransfer);
+                    Yaz(arex.IsOkunan, arex.IsTransfer, arex.IsKayitli, arex.IsHatali, arex.IsKaydedilen, arexListesi);
                     return 0;
                 default:
                     Console.WriteLine("Bilinmeyen komut: " + args[0]);

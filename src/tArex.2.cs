@@ -123,7 +123,7 @@ namespace TransferLibrary
 			var cevap= request.GetResponse();
 			var basliklar = cevap.Headers;
 			var okuyucu = new StreamReader(cevap.GetResponseStream(), Encoding.UTF8);
-			return okuyucu.ReadToEnd();
+			using (cevap) return okuyucu.ReadToEnd();
 		}
 		public string policeTekListeAl( string pNo, string yNo, string sNo, string ekNo)
 		{
@@ -156,7 +156,7 @@ namespace TransferLibrary
 			var cevap = request.GetResponse();
 			var basliklar = cevap.Headers;
 			var okuyucu = new StreamReader(cevap.GetResponseStream(), Encoding.UTF8);
-			return okuyucu.ReadToEnd();
+			using (cevap) return okuyucu.ReadToEnd();
 		}
 		/// <summary>
 		/// Reads the first sheet: a header row, then the policy number in the first column and the
@@ -246,6 +246,7 @@ namespace TransferLibrary
 					police.NetPrimTL = sonuc.GENEL_BILGILER.NET_PRIM_TL;
 					police.BrutPrimTL = sonuc.GENEL_BILGILER.BRUT_PRIM_TL;
 					police.KomisyonTL = sonuc.GENEL_BILGILER.KOMISYON_TL;
+					police.Kur = sonuc.GENEL_BILGILER.KUR;
 					if (sonuc.GENEL_BILGILER.PARA_BIRIM_KOD == bl.bdi(-1666851382))
 					{
 						police.DovizTipi = bl.bdi(-1666909093);
@@ -370,16 +371,16 @@ namespace TransferLibrary
 						}
 					}
 					police.SigortaliUnvan = police.SigortaliAdi + bl.bdi(-1666909117) + police.SigortaliSoyadi;
+					police.isPolice = false;
+					police.DisAcente = this.isDisAcente;
+					this.transferListesi.Add(police);
+					this.IsTransfer++;
+					this.barDurum.Durum++;
 				}
 				else
 				{
 					this.IsKayitli++;
 				}
-				this.barDurum.Durum++;
-				police.isPolice = false;
-				police.DisAcente = this.isDisAcente;
-				this.transferListesi.Add(police);
-				this.IsTransfer++;
 				this.barDurum.Durum++;
 			}
 			catch {

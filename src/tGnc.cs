@@ -182,7 +182,7 @@ namespace TransferLibrary
                             {
                                 // Rows whose first cell is empty are skipped without being counted
                                 // as new or already registered.
-                                if (values[0] != null)
+                                if (values[0] != DBNull.Value)
                                 {
                                     // A row counts as already in the pool when policy number,
                                     // agency code, branch, the value in column 2 and the

@@ -39,15 +39,17 @@ namespace TransferLibrary.Tests
             // Headers in another order, one with spaces around it and one unknown; columns 2 and 5
             // stay the endorsement and instalment numbers that the pool check reads.
             string dosya = Tablo(
-                new object[] { "SİGORTA ETTİREN ÜNVAN", "BRÜT PRİM", "ZEYİL NO", "POLICE NO", "TANZIM TARİHİ", "TAKSİT NO", "BİTİŞ TARİHİ", "BAŞLANGIÇ TARİHİ", "ÜRÜN ADI", " TC KİMLİK NO ", "NET PRİM", "KOMİSYON", "PLAKA", "ARAÇ MARKASI", "ARAÇ MARKA TİPİ", "ARAÇ MODEL YILI", "ŞUBE" },
-                new object[] { "AYŞE NUR DEMİR", "480,75 TL", "0", "5000011", "07.03.2024 00:00:00", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "1234567890", "410,00 TL", "61,50 TL", "34ABC123", "FIAT", "EGEA", "2020", "MERKEZ" },
-                new object[] { "ALİ VELİ", "100", "0", "5000012", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" },
-                new object[] { "TEKKELİME", "100", "0", "5000013", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" });
+                new object[] { "POLICE NO", "BRÜT PRİM", "ZEYİL NO", "SİGORTA ETTİREN ÜNVAN", "TANZIM TARİHİ", "TAKSİT NO", "BİTİŞ TARİHİ", "BAŞLANGIÇ TARİHİ", "ÜRÜN ADI", " TC KİMLİK NO ", "NET PRİM", "KOMİSYON", "PLAKA", "ARAÇ MARKASI", "ARAÇ MARKA TİPİ", "ARAÇ MODEL YILI", "ŞUBE" },
+                new object[] { "5000011", "480,75 TL", "0", "AYŞE NUR DEMİR", "07.03.2024 00:00:00", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "1234567890", "410,00 TL", "61,50 TL", "34ABC123", "FIAT", "EGEA", "2020", "MERKEZ" },
+                new object[] { "5000012", "100", "0", "ALİ VELİ", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" },
+                new object[] { "5000013", "100", "0", "TEKKELİME", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" },
+                new object[] { null, "100", "0", "MEHMET KAYA", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" });
             tGnc gnc = Gnc(dosya, new HavuzKontrol() { HavuzPoliceNo = "5000012", HavuzZeyilNo = "0", HavuzAcenteNo = 1001, HavuzTaksitNo = 1, HavuzBransNo = "DASK" });
 
             PoliceSurrogate police = Assert.Single(gnc.TransferAl());
 
-            Assert.Equal(3, gnc.IsOkunan);
+            // The row without a policy number is skipped: neither new nor registered.
+            Assert.Equal(4, gnc.IsOkunan);
             Assert.Equal(1, gnc.IsTransfer);
             Assert.Equal(1, gnc.IsKayitli);
             Assert.Equal("5000011", police.PoliceNo);

@@ -47,6 +47,8 @@ namespace TransferLibrary.ServicePolice
     public class PoliceServiceClient : ClientBase<IPoliceService>, IPoliceService
     {
         public event EventHandler<HavuzEkleSPCompletedEventArgs> HavuzEkleSPCompleted;
+        public event EventHandler<AsyncCompletedEventArgs> PoliceLogEkleCompleted;
+        static readonly object kilit = new object();
 
         public PoliceServiceClient(string endpointConfigurationName, EndpointAddress remoteAddress)
             : base(endpointConfigurationName, remoteAddress)
@@ -65,18 +67,21 @@ namespace TransferLibrary.ServicePolice
 
         /// <summary>
         /// Calls HavuzEkleSP on a worker thread and raises HavuzEkleSPCompleted with its answer or
-        /// its error.
+        /// its error. Making a channel and calling through it read the configuration, which Mono
+        /// does unsafely from two threads at once, so both are done under one lock.
         /// </summary>
         public void HavuzEkleSPAsync(string perKullanici, string perSifre, List<PoliceSurrogate> policeler)
         {
             AsyncOperation islem = AsyncOperationManager.CreateOperation(null);
+            IPoliceService kanal;
+            lock (kilit) kanal = Channel;
             ThreadPool.QueueUserWorkItem(durum =>
             {
                 List<PoliceSurrogate> sonuc = null;
                 Exception hata = null;
                 try
                 {
-                    sonuc = HavuzEkleSP(perKullanici, perSifre, policeler);
+                    lock (kilit) sonuc = kanal.HavuzEkleSP(perKullanici, perSifre, policeler);
                 }
                 catch (Exception ex)
                 {
@@ -87,19 +92,26 @@ namespace TransferLibrary.ServicePolice
         }
 
         /// <summary>
-        /// Writes the log entry on a worker thread; its outcome is not reported.
+        /// Writes the log entry on a worker thread, under the lock that HavuzEkleSPAsync takes, and
+        /// raises PoliceLogEkleCompleted with its error, if any.
         /// </summary>
         public void PoliceLogEkleAsync(string perKullanici, string perSifre, PoliceLogSurregate log)
         {
+            AsyncOperation islem = AsyncOperationManager.CreateOperation(null);
+            IPoliceService kanal;
+            lock (kilit) kanal = Channel;
             ThreadPool.QueueUserWorkItem(durum =>
             {
+                Exception hata = null;
                 try
                 {
-                    PoliceLogEkle(perKullanici, perSifre, log);
+                    lock (kilit) kanal.PoliceLogEkle(perKullanici, perSifre, log);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    hata = ex;
                 }
+                islem.PostOperationCompleted(d => PoliceLogEkleCompleted?.Invoke(this, new AsyncCompletedEventArgs(hata, false, null)), null);
             });
         }
     }

@@ -40,11 +40,14 @@ namespace TransferLibrary
 					}
 					else if (sonuc.Where(x => x.EskiZeyil == 0).Count() > 0)
 					{
-						LogEkle(this.IsKaydedilen + " adet kayıt okundu. " + sonuc.Where(x => x.EskiZeyil == 0).Count() + " adet kayıt eklendi.", "DETAYLI LOG AÇIKLAMASI");
+						LogEkle(IsOkunan + " adet kayıt okundu. " + sonuc.Where(x => x.EskiZeyil == 0).Count() + " adet kayıt eklendi.", "DETAYLI LOG AÇIKLAMASI");
 					}
 				}
+				((PoliceServiceClient)sender).Close();
 			}
-			catch {
+			catch (Exception ex) {
+				((PoliceServiceClient)sender).Abort();
+				LogEkle(IsTransfer + " adet kayıt havuza aktarılamadı.", (ex.InnerException ?? ex).Message);
 			}
 		}
 		void LogEkle ( string aciklama , string tanim)
@@ -59,6 +62,7 @@ namespace TransferLibrary
 			log.PerID = this.PerID;
 
 			PoliceServiceClient servis = new PoliceServiceClient ("BasicHttpBinding_IPoliceService", this.epPolice);
+			servis.PoliceLogEkleCompleted += (s, e) => { if (e.Error == null) servis.Close(); else servis.Abort(); };
 			servis.PoliceLogEkleAsync (this.perKullanici, this.perSifre, log);
 		}
 
@@ -220,8 +224,9 @@ namespace TransferLibrary
 						if (taraf.TARAF_TIPI == bl.bdi(-1666849332) || taraf.TARAF_TIPI == bl.bdi(-1666849311))
 						{
 							string adSoyad = taraf.MUSTERI_AD.Trim();
-							police.SigortaEttirenSoyadi = adSoyad.Substring(adSoyad.LastIndexOf(' '), adSoyad.Length - adSoyad.LastIndexOf(' ')).Trim();
-							police.SigortaEttirenAdi = adSoyad.Substring(0, adSoyad.LastIndexOf(' '));
+							int bosluk = adSoyad.LastIndexOf(' ') < 0 ? adSoyad.Length : adSoyad.LastIndexOf(' ');
+							police.SigortaEttirenSoyadi = adSoyad.Substring(bosluk, adSoyad.Length - bosluk).Trim();
+							police.SigortaEttirenAdi = adSoyad.Substring(0, bosluk);
 							police.SigortaEttirenAdresi = taraf.ADRES;
 							police.TCVergiNo = taraf.TCK_NO.ToString();
 							police.SigortaEttirenisTC = taraf.OZEL_TUZEL == bl.bdi(-1666849397);
@@ -229,8 +234,9 @@ namespace TransferLibrary
 						else if (taraf.TARAF_TIPI == bl.bdi(-1666849402) || taraf.TARAF_TIPI == bl.bdi(-1666849361))
 						{
 							string adSoyad = taraf.MUSTERI_AD.Trim();
-							police.SigortaliSoyadi = adSoyad.Substring(adSoyad.LastIndexOf(' '), adSoyad.Length - adSoyad.LastIndexOf(' ')).Trim();
-							police.SigortaliAdi = adSoyad.Substring(0, adSoyad.LastIndexOf(' '));
+							int bosluk = adSoyad.LastIndexOf(' ') < 0 ? adSoyad.Length : adSoyad.LastIndexOf(' ');
+							police.SigortaliSoyadi = adSoyad.Substring(bosluk, adSoyad.Length - bosluk).Trim();
+							police.SigortaliAdi = adSoyad.Substring(0, bosluk);
 							police.SigortaliAdres = taraf.ADRES;
 							police.TCVergiNo = taraf.TCK_NO.ToString();
 							police.isTC = taraf.OZEL_TUZEL == bl.bdi(-1666849397);
@@ -375,7 +381,6 @@ namespace TransferLibrary
 					police.DisAcente = this.isDisAcente;
 					this.transferListesi.Add(police);
 					this.IsTransfer++;
-					this.barDurum.Durum++;
 				}
 				else
 				{

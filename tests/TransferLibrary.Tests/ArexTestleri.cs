@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using TransferLibrary.ServicePolice;
 using Xunit;
 
@@ -39,6 +40,44 @@ namespace TransferLibrary.Tests
             Bekle(() => arex.IsKaydedilen == 2);
             Assert.Equal(2, arex.IsKaydedilen);
             Assert.Contains(Havuz.policeler, p => p.PoliceNo == "7000002" && p.ZeyilNo == "1" && p.EskiZeyil > 0);
+        }
+
+        /// <summary>
+        /// A pool that refuses every insert with a fault and keeps the log entries.
+        /// </summary>
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        class HataVerenHavuz : IPoliceService
+        {
+            public readonly List<PoliceLogSurregate> loglar = new List<PoliceLogSurregate>();
+
+            public List<PoliceSurrogate> HavuzEkleSP(string perKullanici, string perSifre, List<PoliceSurrogate> policeler)
+            {
+                throw new FaultException("Havuz kayıt yapamadı");
+            }
+
+            public void PoliceLogEkle(string perKullanici, string perSifre, PoliceLogSurregate log)
+            {
+                lock (loglar) loglar.Add(log);
+            }
+        }
+
+        [Fact]
+        public void HavuzaGonder_havuz_hatasini_loga_yazar()
+        {
+            HataVerenHavuz hataVeren = new HataVerenHavuz();
+            string adres = BosAdres();
+            ServiceHost host = new ServiceHost(hataVeren, new Uri(adres));
+            host.AddServiceEndpoint(typeof(IPoliceService), new BasicHttpBinding(), string.Empty);
+            host.Open();
+            tArex arex = Arex(Liste(7000001));
+            arex.epPolice = new EndpointAddress(adres);
+
+            Assert.Single(arex.transferAl());
+
+            Bekle(() => hataVeren.loglar.Count == 2);
+            host.Close();
+            Assert.Contains(hataVeren.loglar, l => l.LogAciklama == "1 adet kayıt havuza aktarılamadı." && l.LogTanim != string.Empty);
+            Assert.Equal(0, arex.IsKaydedilen);
         }
 
         [Fact]

@@ -23,11 +23,7 @@ namespace TransferLibrary.Tests
     {
         static readonly Lazy<Tuple<Havuz, EndpointAddress>> havuz = new Lazy<Tuple<Havuz, EndpointAddress>>(() =>
         {
-            TcpListener dinleyici = new TcpListener(IPAddress.Loopback, 0);
-            dinleyici.Start();
-            int port = ((IPEndPoint)dinleyici.LocalEndpoint).Port;
-            dinleyici.Stop();
-            string adres = "http://127.0.0.1:" + port + "/PoliceService";
+            string adres = BosAdres();
             Havuz yeni = new Havuz();
             Havuz.Baslat(yeni, adres);
             return Tuple.Create(yeni, new EndpointAddress(adres));
@@ -42,6 +38,18 @@ namespace TransferLibrary.Tests
 
         protected static Havuz Havuz => havuz.Value.Item1;
         protected static EndpointAddress HavuzAdresi => havuz.Value.Item2;
+
+        /// <summary>
+        /// A pool address on a free loopback port.
+        /// </summary>
+        protected static string BosAdres()
+        {
+            TcpListener dinleyici = new TcpListener(IPAddress.Loopback, 0);
+            dinleyici.Start();
+            int port = ((IPEndPoint)dinleyici.LocalEndpoint).Port;
+            dinleyici.Stop();
+            return "http://127.0.0.1:" + port + "/PoliceService";
+        }
 
         protected static void Bekle(Func<bool> kosul)
         {

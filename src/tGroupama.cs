@@ -27,9 +27,9 @@ namespace TransferLibrary {
             }
             // The query is lazy, so every element lookup runs again on each enumeration: once for
             // Count below and once in the loop. A missing element makes FirstOrDefault return null
-            // and .Value throw. The four premium fields read the same element, so they always hold
-            // the same number.
-            var xmldoc = xdoc.Descendants(bl.bdi(-1666736776)).Select(c => new {
+            // and .Value throw; that policy is then projected as null. The four premium fields read
+            // the same element, so they always hold the same number.
+            var xmldoc = xdoc.Descendants(bl.bdi(-1666736776)).Select(c => { try { return new {
                 PoliceNo = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736829)).FirstOrDefault().Value,
                 PoliceJenerasyon = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736827)).FirstOrDefault().Value,
                 PoliceDekontSeri = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736843)).FirstOrDefault().Value,
@@ -81,13 +81,12 @@ namespace TransferLibrary {
                         AciklamaDegeri = k.Descendants(bl.bdi(-1666738033)).FirstOrDefault().Value
                     })
                 })
-            });
-            // Enumerating here runs the outer query only. A missing element inside a policy does
-            // not throw until the loop reads that policy.
+            }; } catch { return null; } });
+            // Counting runs the projection too; a policy that fails there counts as read here.
             IsOkunan += xmldoc.Count();
             barDurum.Durum += 1;
-            // Errors are caught per policy, so one bad record adds to IsHatali and the loop moves
-            // on to the next.
+            // Errors are caught per policy, so one bad record, a null one among them, adds to
+            // IsHatali and the loop moves on to the next.
             foreach (var res in xmldoc) {
                 try {
                     ServicePolice.PoliceSurrogate p = new ServicePolice.PoliceSurrogate();
@@ -250,25 +249,22 @@ namespace TransferLibrary {
                             else {
                                 // In the foreign-currency branch, the export amounts are treated
                                 // as local currency and kept in the TL fields. The base amounts
-                                // are then divided by Kur through float and rounded to 2 places.
-                                // For example, 1000 at rate 20 gives 50.00. Float precision can
-                                // move the last digit on large amounts.
+                                // are then divided by Kur in decimal and rounded to 2 places.
+                                // For example, 1000 at rate 20 gives 50.00.
                                 p.NetPrimTL = p.NetPrim;
                                 p.BrutPrimTL = p.BrutPrim;
                                 p.KomisyonTL = p.Komisyon;
                                 p.GiderVergisiTL = p.GiderVergisi;
                                 p.YSVTL = p.YSV;
                                 p.TrafikGelistirmeFonuTL = p.TrafikGelistirmeFonu;
-                                // GuvenceHesapPayiTL is not set in this branch, so its value at
-                                // this point is used as the divisor input on the last line.
-                                p.GuvenceHesapPayi = p.GuvenceHesapPayi;
-                                p.NetPrim = Math.Round(Convert.ToDecimal((float)p.NetPrimTL / p.Kur), 2);
-                                p.BrutPrim = Math.Round(Convert.ToDecimal((float)p.BrutPrimTL / p.Kur), 2);
-                                p.Komisyon = Math.Round(Convert.ToDecimal((float)p.KomisyonTL / p.Kur), 2);
-                                p.GiderVergisi = Math.Round(Convert.ToDecimal((float)p.GiderVergisiTL / p.Kur), 2);
-                                p.YSV = Math.Round(Convert.ToDecimal((float)p.YSVTL / p.Kur), 2);
-                                p.TrafikGelistirmeFonu = Math.Round(Convert.ToDecimal((float)p.TrafikGelistirmeFonuTL / p.Kur), 2);
-                                p.GuvenceHesapPayi = Math.Round(Convert.ToDecimal((float)p.GuvenceHesapPayiTL / p.Kur), 2);
+                                p.GuvenceHesapPayiTL = p.GuvenceHesapPayi;
+                                p.NetPrim = Math.Round(p.NetPrimTL / Convert.ToDecimal(p.Kur), 2);
+                                p.BrutPrim = Math.Round(p.BrutPrimTL / Convert.ToDecimal(p.Kur), 2);
+                                p.Komisyon = Math.Round(p.KomisyonTL / Convert.ToDecimal(p.Kur), 2);
+                                p.GiderVergisi = Math.Round(p.GiderVergisiTL / Convert.ToDecimal(p.Kur), 2);
+                                p.YSV = Math.Round(p.YSVTL / Convert.ToDecimal(p.Kur), 2);
+                                p.TrafikGelistirmeFonu = Math.Round(p.TrafikGelistirmeFonuTL / Convert.ToDecimal(p.Kur), 2);
+                                p.GuvenceHesapPayi = Math.Round(p.GuvenceHesapPayiTL / Convert.ToDecimal(p.Kur), 2);
                             }
                         }
                         catch {
@@ -282,9 +278,8 @@ namespace TransferLibrary {
                             p.SigortaliIlAdi = s.AdreseIlAciklama;
                             p.SigortaliIlceAdi = s.AdreseIlceAciklama;
                             p.SigortaliSoyadi = s.Soyadi;
-                            // Values read through .Value are never null, so the else branch using
-                            // VergiNo never runs in practice.
-                            if (s.VergiTCKimlikNo != null) {
+                            // With no TC number, the tax number is used.
+                            if (!string.IsNullOrEmpty(s.VergiTCKimlikNo)) {
                                 p.TCVergiNo = s.VergiTCKimlikNo;
                                 p.isTC = (s.VergiTCKimlikNo.Length == 11) ? true : false;
                             }
@@ -302,7 +297,7 @@ namespace TransferLibrary {
                             p.SigortaEttirenIlAdi = s.AdreseIlAciklama;
                             p.SigortaEttirenIlceAdi = s.AdreseIlceAciklama;
                             p.SigortaEttirenSoyadi = s.Soyadi;
-                            if (s.VergiTCKimlikNo != null) {
+                            if (!string.IsNullOrEmpty(s.VergiTCKimlikNo)) {
                                 p.SigortaEttirenTCVergi = s.VergiTCKimlikNo;
                                 p.SigortaEttirenisTC = (s.VergiTCKimlikNo.Length == 11) ? true : false;
                             }
@@ -370,12 +365,8 @@ namespace TransferLibrary {
                         p.isPolice = false;
                         p.SigortaliUnvan = p.SigortaliAdi+bl.bdi(-1666909117) + p.SigortaliSoyadi;
                         p.DisAcente = isDisAcente;
-                        // An accepted policy adds 1 to barDurum.Durum here and 1 more after the
-                        // if, so the progress bar moves twice for a transferred record and once
-                        // for an already-recorded one.
                         ltn.Add(p);
                         IsTransfer += 1;
-                        barDurum.Durum += 1;
                     }
                     else {
                         IsKayitli += 1;

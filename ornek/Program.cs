@@ -44,6 +44,7 @@ namespace Ornek
                     List<PoliceSurrogate> hepiyiListesi = hepiyi.TransferAl();
                     Bekle(() => hepiyi.IsKaydedilen, hepiyi.IsTransfer);
                     Yaz(hepiyi.IsOkunan, hepiyi.IsTransfer, hepiyi.IsKayitli, hepiyi.IsHatali, hepiyi.IsKaydedilen, hepiyiListesi);
+                    if (hepiyi.hatalog != string.Empty) Console.WriteLine("Hata: " + hepiyi.hatalog);
                     return 0;
                 case "arex":
                     tArex arex = new tArex() { epPolice = havuz, perKullanici = "acente", perSifre = "sifre", SirketAdi = "AEGON", acentekodu = "1001", isProxy = true, proxy = ConfigurationManager.AppSettings["AegonProxy"], dosyaYolu = args[1] };

@@ -57,7 +57,7 @@ namespace TransferLibrary
 
         /// <summary>
         /// Sends transferListesi to the pool in one asynchronous call; the policies the pool marks
-        /// isTransfer are added to IsKaydedilen when it answers.
+        /// isTransfer are added to IsKaydedilen when it answers, and a failed call is logged.
         /// </summary>
         void PoliceleriKaydet()
         {
@@ -78,10 +78,15 @@ namespace TransferLibrary
                     }
                     else if (hatali > 0)
                     {
-                        LogEkle(IsKaydedilen + " içerisinden " + hatali + " adet kayıt aktarılmamıştır.", "Transfer Kayıtları Gerçekleştirilirken " + hatali + " adet hata meydana gelmiştir.");
+                        LogEkle(IsOkunan + " içerisinden " + hatali + " adet kayıt aktarılmamıştır.", "Transfer Kayıtları Gerçekleştirilirken " + hatali + " adet hata meydana gelmiştir.");
                     }
+                    wsClient.Close();
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    wsClient.Abort();
+                    LogEkle(IsTransfer + " adet kayıt havuza aktarılamadı.", (ex.InnerException ?? ex).Message);
+                }
             };
             wsClient.HavuzEkleSPAsync(this.perKullanici, this.perSifre, transferListesi);
         }
@@ -99,6 +104,7 @@ namespace TransferLibrary
                 PerID = this.PerID,
             };
             ServicePolice.PoliceServiceClient wsClient = new ServicePolice.PoliceServiceClient("BasicHttpBinding_IPoliceService", this.epPolice);
+            wsClient.PoliceLogEkleCompleted += (s, e) => { if (e.Error == null) wsClient.Close(); else wsClient.Abort(); };
             wsClient.PoliceLogEkleAsync(this.perKullanici, this.perSifre, lsg);
         }
     }

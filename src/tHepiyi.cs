@@ -124,8 +124,8 @@ namespace TransferLibrary
                 foreach (Transfer item in output)
                 {
                     ServicePolice.PoliceSurrogate police = new ServicePolice.PoliceSurrogate();
-                    // Any error in one row only drops that row, and the loop carries on with the
-                    // next one.
+                    // Any error in one row only drops that row and counts it in IsHatali, and the
+                    // loop carries on with the next one.
                     try
                     {
                         #region Police Alma
@@ -144,8 +144,9 @@ namespace TransferLibrary
                                 {
                                     // The same policy and endorsement pair can occur twice in one
                                     // file; only its first record row fills the dates, premiums
-                                    // and insured party.
-                                    if (transferListesi.Where(x => x.PoliceNo == policeno && x.ZeyilNo == zeyilno).Count() == 0)
+                                    // and insured party, and only that record is added below.
+                                    bool ilkKayit = transferListesi.Where(x => x.PoliceNo == policeno && x.ZeyilNo == zeyilno).Count() == 0;
+                                    if (ilkKayit)
                                     {
                                         // Slashes become dots before parsing, so a value like
                                         // 15/03/2024 is read as 15.03.2024; how day and month are
@@ -231,17 +232,16 @@ namespace TransferLibrary
                                             }
                                             else
                                             {
-                                                // Conversion runs through float and is rounded to 2
+                                                // Conversion runs in decimal and is rounded to 2
                                                 // places: a net premium of 100 at a rate of 32.5
-                                                // gives 3250.00, while larger sums can pick up float
-                                                // rounding before Math.Round is applied.
-                                                police.NetPrimTL = Math.Round((Convert.ToDecimal((float)police.NetPrim * (float)police.Kur)), 2);
-                                                police.BrutPrimTL = Math.Round((Convert.ToDecimal((float)police.BrutPrim * (float)police.Kur)), 2);
-                                                police.KomisyonTL = Math.Round((Convert.ToDecimal((float)police.Komisyon * (float)police.Kur)), 2);
-                                                police.GiderVergisiTL = Math.Round((Convert.ToDecimal((float)police.GiderVergisi * (float)police.Kur)), 2);
-                                                police.YSVTL = Math.Round((Convert.ToDecimal((float)police.YSV * (float)police.Kur)), 2);
-                                                police.TrafikGelistirmeFonuTL = Math.Round((Convert.ToDecimal((float)police.TrafikGelistirmeFonu * (float)police.Kur)), 2);
-                                                police.GuvenceHesapPayiTL = Math.Round((Convert.ToDecimal((float)police.GuvenceHesapPayi * (float)police.Kur)), 2);
+                                                // gives 3250.00.
+                                                police.NetPrimTL = Math.Round(police.NetPrim * Convert.ToDecimal(police.Kur), 2);
+                                                police.BrutPrimTL = Math.Round(police.BrutPrim * Convert.ToDecimal(police.Kur), 2);
+                                                police.KomisyonTL = Math.Round(police.Komisyon * Convert.ToDecimal(police.Kur), 2);
+                                                police.GiderVergisiTL = Math.Round(police.GiderVergisi * Convert.ToDecimal(police.Kur), 2);
+                                                police.YSVTL = Math.Round(police.YSV * Convert.ToDecimal(police.Kur), 2);
+                                                police.TrafikGelistirmeFonuTL = Math.Round(police.TrafikGelistirmeFonu * Convert.ToDecimal(police.Kur), 2);
+                                                police.GuvenceHesapPayiTL = Math.Round(police.GuvenceHesapPayi * Convert.ToDecimal(police.Kur), 2);
                                             }
                                         }
                                         catch
@@ -269,7 +269,7 @@ namespace TransferLibrary
                                             }
                                             else if(strlist.Count() == 4)
                                             {
-                                                police.SigortaliAdi = strlist[0];
+                                                police.SigortaliAdi = strlist[0] + bl.bdi(-1666909117) + strlist[1];
                                                 police.SigortaliSoyadi = strlist[2] + bl.bdi(-1666909117) + strlist[3];
                                             }
                                             else
@@ -286,10 +286,8 @@ namespace TransferLibrary
                                         }
                                     }
 
-                                    // These assignments run even when the duplicate check above
-                                    // skipped filling the record, so a repeated row still adds a
-                                    // new, mostly empty record with only the party, vehicle,
-                                    // instalment, branch and endorsement fields set.
+                                    // These assignments run for a repeated row too, but its record
+                                    // is not added.
                                     police.SigortaliUnvan = item.SIGORTALI_UNVANI;
 
                                     // The policyholder is always set equal to the insured party;
@@ -422,13 +420,11 @@ namespace TransferLibrary
 
                                     police.isPolice = false;
                                     police.DisAcente = isDisAcente;
-                                    transferListesi.Add(police);
-                                    // Each new record moves the progress bar one extra step on top
-                                    // of the step that every record row takes below.
-                                    IsTransfer += 1;
-                                    tbar.BarDurum barDurum_I = this.barDurum;
-                                    int barDurum_durum_a_I = barDurum_I.Durum;
-                                    barDurum_I.Durum = barDurum_durum_a_I + 1;
+                                    if (ilkKayit)
+                                    {
+                                        transferListesi.Add(police);
+                                        IsTransfer += 1;
+                                    }
                                 }
                                 else if (hataliPolice)
                                 {
@@ -450,11 +446,9 @@ namespace TransferLibrary
                                     {
                                         if (!string.IsNullOrEmpty(item.PTaksitTutari))
                                         {
-                                            // The lookup matches on policy number alone, not
-                                            // endorsement number, so when two endorsements of one
-                                            // policy are read, later instalment rows attach to the
-                                            // first record in the list with that number.
-                                            police = transferListesi.Where(x => x.PoliceNo == policeno).FirstOrDefault();
+                                            // The lookup matches on policy and endorsement number,
+                                            // so instalment rows attach to the record they follow.
+                                            police = transferListesi.Where(x => x.PoliceNo == policeno && x.ZeyilNo == zeyilno).FirstOrDefault();
                                             if (police != null)
                                             {
                                                 if (police.Taksit == null)
@@ -484,6 +478,7 @@ namespace TransferLibrary
                                     }
                                     catch
                                     {
+                                        IsHatali += 1;
                                     }
 
                                 }
@@ -493,11 +488,13 @@ namespace TransferLibrary
                     }
                     catch
                     {
+                        IsHatali += 1;
                     }
                 }
             }
             catch (Exception Exc)
             {
+                hatalog = Exc.Message;
             }
         }        
     }

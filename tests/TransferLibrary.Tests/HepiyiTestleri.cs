@@ -29,11 +29,13 @@ namespace TransferLibrary.Tests
         {
             tHepiyi hepiyi = new tHepiyi();
 
-            hepiyi.jsonOku("[" + Kayit("6000001") + "," + Taksit("16/04/2024", "525,00") + "]");
+            hepiyi.jsonOku("[" + Kayit("6000001") + "," + Taksit("16/04/2024", "525,00") + "," + Kayit("6000002", "1050,00", ",\"ONAY_TARIHI\":\"31/02/2024\"") + "]");
 
-            Assert.Equal(2, hepiyi.IsOkunan);
+            // A row that can't be read, here for its date, counts as erroneous.
+            Assert.Equal(3, hepiyi.IsOkunan);
             Assert.Equal(1, hepiyi.IsTransfer);
             Assert.Equal(0, hepiyi.IsKayitli);
+            Assert.Equal(1, hepiyi.IsHatali);
         }
 
         [Fact]
@@ -59,12 +61,13 @@ namespace TransferLibrary.Tests
             hepiyi.jsonOku("[" + Kayit("6000021") + "," + Kayit("6000021") + "," + Kayit("6000022") + "," + Taksit("16/04/2024", "525,00") + "]");
             List<PoliceSurrogate> liste = hepiyi.TransferAl();
 
-            // A repeated record row adds a second record that carries no dates or premiums.
-            Assert.Equal(2, hepiyi.IsTransfer);
+            // A repeated record row adds no second record.
+            Assert.Equal(1, hepiyi.IsTransfer);
             Assert.Equal(1, hepiyi.IsKayitli);
-            Assert.Equal(new[] { 1050m, 0m }, liste.Select(p => p.BrutPrim));
-            Assert.All(liste, p => Assert.Single(p.Taksit));
-            Assert.Equal("34ABC12", liste[0].Plaka);
+            PoliceSurrogate police = Assert.Single(liste);
+            Assert.Equal(1050m, police.BrutPrim);
+            Assert.Single(police.Taksit);
+            Assert.Equal("34ABC12", police.Plaka);
         }
 
         [Fact]
@@ -74,17 +77,21 @@ namespace TransferLibrary.Tests
 
             hepiyi.jsonOku("[" +
                 Kayit("6000031", "1050,00", ",\"PTaksitTarihi\":\"16/03/2024\",\"PTaksitTutari\":\"525,00\"") + "," + Taksit("16/04/2024", "525,00") + "," +
+                Kayit("6000031", "300,00", ",\"ZEYIL_NO\":\"1\",\"PTaksitTarihi\":\"20/03/2024\",\"PTaksitTutari\":\"150,00\"") + "," + Taksit("20/04/2024", "150,00") + "," +
                 Kayit("6000032", "105,00", ",\"DOVIZ_CINSI\":\"USD\",\"DOVIZ_KURU\":\"32.5\"") + "," +
                 Kayit("6000033", "-500,00", ",\"PTaksitTarihi\":\"16/03/2024\",\"PTaksitTutari\":\"250,00\"") + "," + Taksit("16/04/2024", "250,00") + "]");
             List<PoliceSurrogate> liste = hepiyi.TransferAl();
 
             Assert.Equal(new[] { 1, 2 }, liste[0].Taksit.Select(t => t.TaksitNo));
             Assert.Equal(new System.DateTime(2024, 4, 16), liste[0].Taksit[1].Tarih);
-            Assert.Equal(32.5f, liste[1].Kur);
-            Assert.Equal(3412.5m, liste[1].BrutPrimTL);
-            Assert.Equal(32500m, liste[1].NetPrimTL);
-            Assert.Equal(new[] { -250m, -250m }, liste[2].Taksit.Select(t => t.Tutar));
-            Assert.False(liste[2].isAktif);
+            // An instalment row goes to the endorsement it follows.
+            Assert.Equal(new System.DateTime(2024, 4, 20), liste[1].Taksit[1].Tarih);
+            Assert.Equal(new[] { 150m, 150m }, liste[1].Taksit.Select(t => t.Tutar));
+            Assert.Equal(32.5f, liste[2].Kur);
+            Assert.Equal(3412.5m, liste[2].BrutPrimTL);
+            Assert.Equal(32500m, liste[2].NetPrimTL);
+            Assert.Equal(new[] { -250m, -250m }, liste[3].Taksit.Select(t => t.Tutar));
+            Assert.False(liste[3].isAktif);
         }
     }
 }

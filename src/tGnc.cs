@@ -91,8 +91,6 @@ namespace TransferLibrary
                     throw new Exception("Bu dosya formatı desteklenmemektedir.");
                 }
 
-                excelReader = ExcelReaderFactory.CreateReader(fs);
-
                 #region MenüTanım
 
                 try
@@ -227,10 +225,10 @@ namespace TransferLibrary
                                         // The surname is the text after the last space and the
                                         // first name is everything before it. For example "AHMET
                                         // CAN YILMAZ" gives surname "YILMAZ" and name "AHMET CAN".
-                                        // A title with no space makes LastIndexOf return -1,
-                                        // Substring throws, and the row is skipped.
-                                        police.SigortaEttirenSoyadi = police.SigortaEttirenUnvan.Substring(police.SigortaEttirenUnvan.LastIndexOf(' '), police.SigortaEttirenUnvan.Length - (police.SigortaEttirenUnvan.LastIndexOf(' '))).Trim();
-                                        police.SigortaEttirenAdi = police.SigortaEttirenUnvan.Substring(0, police.SigortaEttirenUnvan.LastIndexOf(' '));
+                                        // A title with no space is all first name, with no surname.
+                                        int bosluk = police.SigortaEttirenUnvan.LastIndexOf(' ') < 0 ? police.SigortaEttirenUnvan.Length : police.SigortaEttirenUnvan.LastIndexOf(' ');
+                                        police.SigortaEttirenSoyadi = police.SigortaEttirenUnvan.Substring(bosluk, police.SigortaEttirenUnvan.Length - bosluk).Trim();
+                                        police.SigortaEttirenAdi = police.SigortaEttirenUnvan.Substring(0, bosluk);
                                         police.SigortaliUnvan = police.SigortaEttirenUnvan;
                                         police.SigortaliSoyadi = police.SigortaEttirenSoyadi;
                                         police.SigortaliAdi = police.SigortaEttirenAdi;
@@ -290,8 +288,6 @@ namespace TransferLibrary
 
                                         transferListesi.Add(police);
                                         IsTransfer++;
-
-                                        barDurum.Durum++;
                                     }
                                     else
                                     {
@@ -316,7 +312,7 @@ namespace TransferLibrary
                 }
                 catch (Exception ex)
                 {
-
+                    LogEkle("Dosya okunurken hata meydana gelmiştir.", ex.Message);
                 }
                 log = Durum.Log((int)Funcs.Durum.SirketiGuncelliyor);
                 barDurum.Durum++;
@@ -346,8 +342,8 @@ namespace TransferLibrary
         }
 
         /// <summary>
-        /// Runs when the pool insert finishes. Any failure, including a faulted call where reading
-        /// e.Result throws, is swallowed, so nothing is logged for it.
+        /// Runs when the pool insert finishes. A failure, such as a faulted call where reading
+        /// e.Result throws, is logged.
         /// </summary>
         private void wsClient_HavuzEkleSPCompleted(object sender, HavuzEkleSPCompletedEventArgs e)
         {
@@ -367,16 +363,21 @@ namespace TransferLibrary
                     }
                     else if (ps.Where(x => x.isHata).Count() > 0)
                     {
-                        LogEkle(IsKaydedilen.ToString() + " içerisinden " + ps.Where(x => x.isHata).Count().ToString() +
+                        LogEkle(IsOkunan.ToString() + " içerisinden " + ps.Where(x => x.isHata).Count().ToString() +
                             " adet kayıt aktarılmamıştır.", "Transfer Kayıtları Gerçekleştirilirken " + ps.Where(x => x.isHata).Count().ToString() + " adet hata meydana gelmiştir.");
                     }
                 }
+                ((PoliceServiceClient)sender).Close();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ((PoliceServiceClient)sender).Abort();
+                LogEkle(IsTransfer.ToString() + " adet kayıt havuza aktarılamadı.", (ex.InnerException ?? ex).Message);
+            }
         }
         /// <summary>
-        /// Each log entry opens its own client and is sent fire-and-forget, so its outcome is not
-        /// checked.
+        /// Each log entry opens its own client, which is closed when the entry is written; its
+        /// outcome is not checked.
         /// </summary>
         private void LogEkle(String aciklama, String tanim = "")
         {
@@ -391,6 +392,7 @@ namespace TransferLibrary
                 PerID = this.PerID,
             };
             PoliceServiceClient wsClient = new PoliceServiceClient("BasicHttpBinding_IPoliceService", this.epPolice);
+            wsClient.PoliceLogEkleCompleted += (s, e) => { if (e.Error == null) wsClient.Close(); else wsClient.Abort(); };
             wsClient.PoliceLogEkleAsync(this.perKullanici, this.perSifre, lsg);
         }
     }

@@ -46,13 +46,16 @@ namespace TransferLibrary.Tests
                 new object[] { null, "100", "0", "MEHMET KAYA", "07.03.2024", 1d, "08.03.2025", "08.03.2024", "KONUT DASK", "12345678901", "90", "10", "", "", "", "", "" });
             tGnc gnc = Gnc(dosya, new HavuzKontrol() { HavuzPoliceNo = "5000012", HavuzZeyilNo = "0", HavuzAcenteNo = 1001, HavuzTaksitNo = 1, HavuzBransNo = "DASK" });
 
-            PoliceSurrogate police = Assert.Single(gnc.TransferAl());
+            List<PoliceSurrogate> liste = gnc.TransferAl();
 
             // The row without a policy number is skipped: neither new nor registered.
             Assert.Equal(4, gnc.IsOkunan);
-            Assert.Equal(1, gnc.IsTransfer);
+            Assert.Equal(2, gnc.IsTransfer);
             Assert.Equal(1, gnc.IsKayitli);
-            Assert.Equal("5000011", police.PoliceNo);
+            Assert.Equal(new[] { "5000011", "5000013" }, liste.Select(p => p.PoliceNo));
+            // A one-word title is all first name.
+            Assert.Equal(new[] { "TEKKELİME", "" }, new[] { liste[1].SigortaEttirenAdi, liste[1].SigortaEttirenSoyadi });
+            PoliceSurrogate police = liste[0];
             Assert.Equal(new System.DateTime(2024, 3, 7), police.TanzimTarihi);
             Assert.Equal(new System.DateTime(2025, 3, 8), police.BitisTarihi);
             Assert.Equal(410m, police.NetPrim);

@@ -33,9 +33,7 @@ namespace TransferLibrary
 					if (sonuc.Where(x=> x.EskiZeyil > 0).Count() > 0)
 					{
 						this.IsKaydedilen += sonuc.Where(x=> x.EskiZeyil > 0).Count();
-						int durum;
-						durum = this.barDurum.Durum;
-						this.barDurum.Durum = durum + 1;
+						this.barDurum.Durum++;
 						LogEkle(IsOkunan + " adet kayıt okundu. " + this.IsKaydedilen + " adet kayıt eklendi.", string.Empty);
 					}
 					else if (sonuc.Where(x => x.EskiZeyil == 0).Count() > 0)
@@ -125,7 +123,6 @@ namespace TransferLibrary
 			istekAkisi.Write(veri, 0, veri.Length);
 			istekAkisi.Close();
 			var cevap= request.GetResponse();
-			var basliklar = cevap.Headers;
 			var okuyucu = new StreamReader(cevap.GetResponseStream(), Encoding.UTF8);
 			using (cevap) return okuyucu.ReadToEnd();
 		}
@@ -158,7 +155,6 @@ namespace TransferLibrary
 			istekAkisi.Close();
 
 			var cevap = request.GetResponse();
-			var basliklar = cevap.Headers;
 			var okuyucu = new StreamReader(cevap.GetResponseStream(), Encoding.UTF8);
 			using (cevap) return okuyucu.ReadToEnd();
 		}
@@ -177,7 +173,7 @@ namespace TransferLibrary
 				{
 					if (okuyucu.GetValue(0) != null)
 					{
-						this.policeListesi.Add(new Police() { PolceNo = Convert.ToString(okuyucu.GetValue(0)), ZeyilNo = Convert.ToString(okuyucu.GetValue(1)) });
+						this.policeListesi.Add(new Police() { PoliceNo = Convert.ToString(okuyucu.GetValue(0)), ZeyilNo = Convert.ToString(okuyucu.GetValue(1)) });
 						this.IsOkunan++;
 					}
 				}
@@ -185,7 +181,7 @@ namespace TransferLibrary
 			foreach (var police in this.policeListesi)
 			{
 				try {
-					PoliceIsle(policeTekListeAl(police.PolceNo, "0", "0", police.ZeyilNo));
+					PoliceIsle(policeTekListeAl(police.PoliceNo, "0", "0", police.ZeyilNo));
 				}
 				catch {
 					this.IsHatali++;
@@ -195,14 +191,12 @@ namespace TransferLibrary
 		}
 		void PoliceIsle(string xml)
 		{
-			Envelope zarf = new Envelope();
 			TextReader okuyucu = new StringReader(xml);
 			XmlSerializer serializer = new XmlSerializer(typeof(Envelope));
-			zarf = (Envelope)serializer.Deserialize(okuyucu);
+			Envelope zarf = (Envelope)serializer.Deserialize(okuyucu);
 			PoliceSurrogate police = new PoliceSurrogate();
 			try {
-				bool kayitli = false;
-				kayitli = this.kontrol.Where(x => x.PoliceNo == zarf.Body.PoliceDetayResponse.PoliceDetayResult.GENEL_BILGILER.POLICE_NO.ToString() && x.ZeyilNo == zarf.Body.PoliceDetayResponse.PoliceDetayResult.GENEL_BILGILER.EKBELGE_NO.ToString()).Count() > 0;
+				bool kayitli = this.kontrol.Where(x => x.PoliceNo == zarf.Body.PoliceDetayResponse.PoliceDetayResult.GENEL_BILGILER.POLICE_NO.ToString() && x.ZeyilNo == zarf.Body.PoliceDetayResponse.PoliceDetayResult.GENEL_BILGILER.EKBELGE_NO.ToString()).Count() > 0;
 				if ((!kayitli && !this.isKosullu) || (kayitli && this.isKosullu))
 				{
 					var sonuc = zarf.Body.PoliceDetayResponse.PoliceDetayResult;
@@ -440,17 +434,17 @@ namespace TransferLibrary
 		}
 		public class Police
 		{
-			private String PolceNoField;
+			private String policeNoField;
 			private String zeyilNoField;
-			public string PolceNo
+			public string PoliceNo
 			{
 				get
 				{
-					return this.PolceNoField;
+					return this.policeNoField;
 				}
 				set
 				{
-					this.PolceNoField = value;
+					this.policeNoField = value;
 				}
 			}
 			public string ZeyilNo
@@ -916,10 +910,7 @@ namespace TransferLibrary
 					this.nET_PRIM_TLField = value;
 				}
 			}
-		}
 
-		public partial class PoliceDetayResponsePoliceDetayResultGENEL_BILGILER
-		{
 			/// <remarks/>
 			public decimal KOMISYON
 			{

@@ -4,7 +4,7 @@ namespace TransferLibrary {
     public partial class tGroupama {
         public tbar.BarDurum barDurum = new tbar.BarDurum();
         public string Dosya = string.Empty;
-        public List<ServicePolice.PoliceSurrogate> ltn = new List<ServicePolice.PoliceSurrogate>();
+        public List<ServicePolice.PoliceSurrogate> transferListesi = new List<ServicePolice.PoliceSurrogate>();
         public List<ServicePolice.HavuzKontrol> kontrol = new List<ServicePolice.HavuzKontrol>();
         public bool isKosullu;
         public bool SanalPos;

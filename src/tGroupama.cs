@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using TBLibrary;
-using Newtonsoft.Json;
-using HtmlAgilityPack;
-using System.Data;
-using ExcelDataReader;
-using System.Net.NetworkInformation;
-using System.Security.Cryptography;
 
 namespace TransferLibrary {
     public partial class tGroupama {
         /// <summary>
         /// Reads the export from the file path in Dosya when it is set, otherwise parses the xml
-        /// argument. Matching records go into ltn, which is returned, and IsOkunan, IsTransfer,
+        /// argument. Matching records go into transferListesi, which is returned, and IsOkunan, IsTransfer,
         /// IsKayitli and IsHatali are added to, not reset.
         /// </summary>
         public List<ServicePolice.PoliceSurrogate> xmlOku(string xml="") {
@@ -29,7 +23,7 @@ namespace TransferLibrary {
             // Count below and once in the loop. A missing element makes FirstOrDefault return null
             // and .Value throw; that policy is then projected as null. The four premium fields read
             // the same element, so they always hold the same number.
-            var xmldoc = xdoc.Descendants(bl.bdi(-1666736776)).Select(c => { try { return new {
+            var kayitlar = xdoc.Descendants(bl.bdi(-1666736776)).Select(c => { try { return new {
                 PoliceNo = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736829)).FirstOrDefault().Value,
                 PoliceJenerasyon = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736827)).FirstOrDefault().Value,
                 PoliceDekontSeri = c.Descendants(bl.bdi(-1666736876)).Descendants(bl.bdi(-1666736843)).FirstOrDefault().Value,
@@ -45,7 +39,7 @@ namespace TransferLibrary {
                 ReeskontKomisyon = c.Descendants(bl.bdi(-1666736873)).Select(z => z.Value).Select(z => Convert.ToDecimal(z.SubFix(z, 2))).FirstOrDefault(),
                 ReeskontDigerVergiler = c.Descendants(bl.bdi(-1666736873)).Select(z => z.Value).Select(z => Convert.ToDecimal(z.SubFix(z, 2))).FirstOrDefault(),
                 PoliceMunferidZeyil = c.Descendants(bl.bdi(-1666736862)).Descendants(bl.bdi(-1666738084)).FirstOrDefault().Value,
-                DovizKurBedeliDecimal = c.Descendants(bl.bdi(-1666736864)).Select(z => new { a = z.Descendants(bl.bdi(-1666737958)).FirstOrDefault().Value == bl.bdi(-1666737956) ? "TL" : (z.Descendants(bl.bdi(-1666737958)).FirstOrDefault().Value == "USD" ? "USD" : ""), b = z.Descendants(bl.bdi(-1666737915)).FirstOrDefault().Value }).Select(z => z.a == "USD" ? Convert.ToSingle(z.b.ToString().SubFix(z.b.ToString(), 2)) : 1).FirstOrDefault(),
+                DovizKurBedeli = c.Descendants(bl.bdi(-1666736864)).Select(z => new { a = z.Descendants(bl.bdi(-1666737958)).FirstOrDefault().Value == bl.bdi(-1666737956) ? "TL" : (z.Descendants(bl.bdi(-1666737958)).FirstOrDefault().Value == "USD" ? "USD" : ""), b = z.Descendants(bl.bdi(-1666737915)).FirstOrDefault().Value }).Select(z => z.a == "USD" ? Convert.ToSingle(z.b.SubFix(z.b, 2)) : 1).FirstOrDefault(),
                 DovizTipiAciklamasi = c.Descendants(bl.bdi(-1666736864)).Descendants(bl.bdi(-1666737880)).Select(z => z.Descendants(bl.bdi(-1666738045)).FirstOrDefault().Value == bl.bdi(-1666738041) ? "TL" : (z.Descendants(bl.bdi(-1666738045)).FirstOrDefault().Value == "USD" ? "USD" : "")).FirstOrDefault(),
                 Sigortalilar = c.Descendants(bl.bdi(-1666738035)).Descendants(bl.bdi(-1666738029)).Select(z => new {
                     VergiAd = z.Descendants(bl.bdi(-1666738031)).Descendants(bl.bdi(-1666738082)).FirstOrDefault().Value,
@@ -83,11 +77,11 @@ namespace TransferLibrary {
                 })
             }; } catch { return null; } });
             // Counting runs the projection too; a policy that fails there counts as read here.
-            IsOkunan += xmldoc.Count();
+            IsOkunan += kayitlar.Count();
             barDurum.Durum += 1;
             // Errors are caught per policy, so one bad record, a null one among them, adds to
             // IsHatali and the loop moves on to the next.
-            foreach (var res in xmldoc) {
+            foreach (var res in kayitlar) {
                 try {
                     ServicePolice.PoliceSurrogate p = new ServicePolice.PoliceSurrogate();
                     // The duplicate key is PoliceNo, ZeyilNo and YenilemeNo together. Without
@@ -227,14 +221,14 @@ namespace TransferLibrary {
                         }
                         else {
                             p.DovizTipi = res.DovizTipiAciklamasi;
-                            // DovizKurBedeliDecimal is the parsed rate only for USD and 1
+                            // DovizKurBedeli is the parsed rate only for USD and 1
                             // otherwise. It is read from a different element path than
                             // DovizTipiAciklamasi, so the type and the rate can disagree.
-                            p.Kur = (float)res.DovizKurBedeliDecimal;
+                            p.Kur = res.DovizKurBedeli;
                         }
                         try {
                             // A zero rate becomes 1, so the divisions below never divide by zero.
-                            if (p.Kur == 0 || p.Kur == 0) {
+                            if (p.Kur == 0) {
                                 p.Kur = 1;
                             }
                             if (p.DovizTipi == bl.bdi(-1666909093)) {
@@ -281,7 +275,7 @@ namespace TransferLibrary {
                             // With no TC number, the tax number is used.
                             if (!string.IsNullOrEmpty(s.VergiTCKimlikNo)) {
                                 p.TCVergiNo = s.VergiTCKimlikNo;
-                                p.isTC = (s.VergiTCKimlikNo.Length == 11) ? true : false;
+                                p.isTC = s.VergiTCKimlikNo.Length == 11;
                             }
                             else {
                                 p.TCVergiNo = s.VergiNo;
@@ -299,7 +293,7 @@ namespace TransferLibrary {
                             p.SigortaEttirenSoyadi = s.Soyadi;
                             if (!string.IsNullOrEmpty(s.VergiTCKimlikNo)) {
                                 p.SigortaEttirenTCVergi = s.VergiTCKimlikNo;
-                                p.SigortaEttirenisTC = (s.VergiTCKimlikNo.Length == 11) ? true : false;
+                                p.SigortaEttirenisTC = s.VergiTCKimlikNo.Length == 11;
                             }
                             else {
                                 p.SigortaEttirenTCVergi = s.VergiNo;
@@ -316,7 +310,7 @@ namespace TransferLibrary {
                                 // The installment date uses the same positions as the policy
                                 // dates, so the same length rule applies.
                                 k.Tarih = Convert.ToDateTime(kk.TaksitOdemeTarihi.Substring(8, 2) +bl.bdi(-1666909014)+ kk.TaksitOdemeTarihi.Substring(5, 2) + bl.bdi(-1666909014) + kk.TaksitOdemeTarihi.Substring(0, 4));
-                                k.Tutar = Convert.ToDecimal(kk.TaksitPrimi);
+                                k.Tutar = kk.TaksitPrimi;
                                 // Installments follow the sign of the gross premium. Negative
                                 // premiums make positive installment amounts negative.
                                 if (p.BrutPrim < 0 & k.Tutar > 0)
@@ -342,7 +336,7 @@ namespace TransferLibrary {
                                 // Any exception from the lookup is swallowed and leaves ZeyilKodu
                                 // as the raw code.
                                 string[] zt = ZeyilTipi.Zeyil(p.ZeyilKodu, bl.bdi(-1666916803));
-                                p.ZeyilKodu = zt[0] == null ? bl.bdi(-1666972350) : zt[0].ToString();
+                                p.ZeyilKodu = zt[0] == null ? bl.bdi(-1666972350) : zt[0];
                             }
                         }
                         catch {
@@ -351,7 +345,7 @@ namespace TransferLibrary {
                             // The branch is found by company code and product code. When no entry
                             // matches, BransNo is set to 19 and Brans keeps whatever value it
                             // already had.
-                            var brans = Branslar.branslar.Find(new Predicate<Branslar.Brans>(c => c.SirketKodu == bl.bdi(-1666916803) & c.UrunKodu == p.UrunKodu));
+                            var brans = Branslar.branslar.Find(c => c.SirketKodu == bl.bdi(-1666916803) & c.UrunKodu == p.UrunKodu);
                             if (brans != null) {
                                 p.Brans = brans.BransAdi;
                                 p.BransNo = brans.BransNo;
@@ -365,7 +359,7 @@ namespace TransferLibrary {
                         p.isPolice = false;
                         p.SigortaliUnvan = p.SigortaliAdi+bl.bdi(-1666909117) + p.SigortaliSoyadi;
                         p.DisAcente = isDisAcente;
-                        ltn.Add(p);
+                        transferListesi.Add(p);
                         IsTransfer += 1;
                     }
                     else {
@@ -378,7 +372,7 @@ namespace TransferLibrary {
                     barDurum.Durum += 1;
                 }
             }
-            return ltn;
+            return transferListesi;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace TransferLibrary
         public int hatakodu;
         public bool isKosullu = false;
         private ServicePolice.PoliceSurrogate aktifPolice = new ServicePolice.PoliceSurrogate();
-        Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application() { };
+        Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
         List<tArex.Police> okunanlar = new List<tArex.Police>();
         public string dosyaYolu = string.Empty;
         public List<TBLibrary.CookieBilgisi> kukiler = new List<TBLibrary.CookieBilgisi>();
@@ -109,11 +109,9 @@ namespace TransferLibrary
                 // skipped in the loop.
                 List<Transfer> output = JsonConvert.DeserializeObject<List<Transfer>>(json);
                 IsOkunan = output.Count(x => x != null);
-                tbar.BarDurum barDurum = this.barDurum;
                 // The progress bar moves one step once the file has been parsed, before any row is
                 // handled.
-                int barDurum_durum_a = barDurum.Durum;
-                barDurum.Durum = barDurum_durum_a + 1;
+                barDurum.Durum++;
                 string policeno = string.Empty;
                 string zeyilno = string.Empty;
                 bool hataliPolice = false;
@@ -210,12 +208,12 @@ namespace TransferLibrary
                                         // The virtual POS flag is set when the row's PSanalPOS
                                         // matches the marker value, or when the class-wide
                                         // SanalPos setting is on.
-                                        police.SanalPos = item.PSanalPOS == bl.bdi(-1666959753) ? true : SanalPos == true ? true : false;
+                                        police.SanalPos = item.PSanalPOS == bl.bdi(-1666959753) || SanalPos;
                                         try
                                         {
                                             // A rate of zero is treated as 1 so that converted
                                             // amounts never all become 0.
-                                            if (police.Kur == null | police.Kur == 0)
+                                            if (police.Kur == 0)
                                             {
                                                 police.Kur = 1;
                                             }
@@ -280,9 +278,9 @@ namespace TransferLibrary
                                         }
                                         if (!string.IsNullOrEmpty(police.TCVergiNo))
                                         {
-                                            // An 11-character number is typed as 0 and any other
-                                            // length as 1.
-                                            police.SKimlikTipi = police.TCVergiNo.Length == 11 ? 0 : 1;
+                                            // An 11-character number is typed as a TC number and
+                                            // any other length as a tax number.
+                                            police.SKimlikTipi = police.TCVergiNo.Length == 11 ? (int)TrmCap.Funcs.KimlikTipi.TcKimlik : (int)TrmCap.Funcs.KimlikTipi.VergiNo;
                                         }
                                     }
 
@@ -297,7 +295,7 @@ namespace TransferLibrary
                                     police.SigortaEttirenSoyadi = police.SigortaliSoyadi;
                                     if (!string.IsNullOrEmpty(police.SigortaEttirenTCVergi))
                                     {
-                                        police.SEKimlikTipi = police.SigortaEttirenTCVergi.Length == 11 ? 0 : 1;
+                                        police.SEKimlikTipi = police.SigortaEttirenTCVergi.Length == 11 ? (int)TrmCap.Funcs.KimlikTipi.TcKimlik : (int)TrmCap.Funcs.KimlikTipi.VergiNo;
                                     }
 
                                     police.AracKodu = item.MARKA_KODU;
@@ -388,7 +386,7 @@ namespace TransferLibrary
 
                                     // Refunds (negative gross premium) start as inactive; the
                                     // endorsement lookup below can override this.
-                                    police.isAktif = police.BrutPrim < 0 ? false : true;
+                                    police.isAktif = police.BrutPrim >= 0;
                                     //Zeyil
                                     try
                                     {
@@ -430,9 +428,7 @@ namespace TransferLibrary
                                 {
                                     IsKayitli += 1;
                                 }
-                                tbar.BarDurum barDurum_II = this.barDurum;
-                                int barDurum_durum_a_II = barDurum_II.Durum;
-                                barDurum_II.Durum = barDurum_durum_a_II + 1;
+                                barDurum.Durum++;
                             }
                             else
                             {
@@ -484,7 +480,7 @@ namespace TransferLibrary
                                 }
                             }
                             #endregion
-                        };
+                        }
                     }
                     catch
                     {

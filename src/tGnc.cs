@@ -98,10 +98,7 @@ namespace TransferLibrary
                     int RowCounter = 0;
                     // The header row is excluded from the read count.
                     IsOkunan = excelReader.RowCount - 1;
-                    int fieldCount;
-
-
-                    fieldCount = excelReader.FieldCount;
+                    int fieldCount = excelReader.FieldCount;
                     PoliceBaslik policeBaslik = new PoliceBaslik();
 
                     while (excelReader.Read())
@@ -127,8 +124,8 @@ namespace TransferLibrary
                                 {
                                     if (values[i] != null)
                                     {
-                                        string ii = values[i].ToString().Trim();
-                                        switch (ii)
+                                        string baslik = values[i].ToString().Trim();
+                                        switch (baslik)
                                         {
                                             case "POLICE NO":
                                                 policeBaslik.PoliceNo = i;
@@ -297,7 +294,7 @@ namespace TransferLibrary
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch
                         {
 
                         }

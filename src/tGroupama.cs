@@ -8,8 +8,8 @@ namespace TransferLibrary {
     public partial class tGroupama {
         /// <summary>
         /// Reads the export from the file path in Dosya when it is set, otherwise parses the xml
-        /// argument. Matching records go into transferListesi, which is returned, and IsOkunan, IsTransfer,
-        /// IsKayitli and IsHatali are added to, not reset.
+        /// argument. Matching records go into transferListesi, which is returned, and IsOkunan,
+        /// IsTransfer, IsKayitli and IsHatali are added to, not reset.
         /// </summary>
         public List<ServicePolice.PoliceSurrogate> xmlOku(string xml="") {
             XDocument xdoc;
